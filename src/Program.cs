@@ -61,50 +61,50 @@ namespace PdfToHtml
                 Environment.Exit(1);
             }
 
-            string htmlFilename = args[0];
+            string pdfFilename = args[0];
 
-            if ("-v".Equals(htmlFilename))
+            if ("-v".Equals(pdfFilename))
             {
                 Console.WriteLine(version);
                 return;
             }
 
-            Console.WriteLine("Input file: " + htmlFilename);
+            Console.WriteLine("Input file: " + pdfFilename);
 
-            if (!File.Exists(htmlFilename))
+            if (!File.Exists(pdfFilename))
             {
-                Console.WriteLine("Error: File does not exist - " + htmlFilename);
+                Console.WriteLine("Error: File does not exist - " + pdfFilename);
                 Environment.Exit(2);
             }
 
             try
             {
                 Console.WriteLine("Deleting previous HTML files");
-                foreach (var file in Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(htmlFilename))))
+                foreach (var file in Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(pdfFilename))))
                 {
                     // The pattern anchors on a path separator or start so only this PDF's outputs
                     // match: for "doc.pdf", "doc.pdf-3.html" matches but "olddoc.pdf-3.html" and
                     // "doc.pdf-3.html.bak" do not.
-                    if (Regex.IsMatch(file, "(^|[\\\\/])" + Regex.Escape(Path.GetFileName(htmlFilename)) + "-\\d+\\.html$"))
+                    if (Regex.IsMatch(file, "(^|[\\\\/])" + Regex.Escape(Path.GetFileName(pdfFilename)) + "-\\d+\\.html$"))
                     {
                         TryDelete(file);
                     }
                 }
 
                 Console.WriteLine("Starting PDF to HTML conversion");
-                PdfPageHtml[] htmlPages = new PdfToHtmlConverter().ConvertPdfPagesToHtml(htmlFilename);
+                PdfPageHtml[] htmlPages = new PdfToHtmlConverter().ConvertPdfPagesToHtml(pdfFilename);
 
                 Console.WriteLine("Converted {0} pages from PDF to HTML", htmlPages.Length);
                 // A conversion that yields no pages is treated as an invalid input and exits with
                 // code 3.
                 if (htmlPages.Length == 0)
                 {
-                    Console.WriteLine("Error: Invalid PDF file - " + htmlFilename);
+                    Console.WriteLine("Error: Invalid PDF file - " + pdfFilename);
                     Environment.Exit(3);
                 }
 
-                Console.WriteLine("From: " + htmlFilename + "-1.html");
-                Console.WriteLine("To: {0}-{1}.html)", htmlFilename, htmlPages.Length);
+                Console.WriteLine("From: " + pdfFilename + "-1.html");
+                Console.WriteLine("To: {0}-{1}.html)", pdfFilename, htmlPages.Length);
                 for (int i = 0; i < htmlPages.Length; i++)
                 {
                     // Remove HTML comments
@@ -113,7 +113,7 @@ namespace PdfToHtml
                     // Page numbers are 1-based and appended to the full input name, so page 2 of
                     // "a.pdf" becomes "a.pdf-2.html", the same shape the cleanup pattern looks
                     // for.
-                    string filename = htmlFilename + "-" + (i + 1) + ".html";
+                    string filename = pdfFilename + "-" + (i + 1) + ".html";
                     File.WriteAllText(filename, htmlData);
                     Console.WriteLine("Saved: " + filename);
                 }
@@ -122,7 +122,7 @@ namespace PdfToHtml
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error: Failed to convert PDF to HTML - " + htmlFilename);
+                Console.WriteLine("Error: Failed to convert PDF to HTML - " + pdfFilename);
                 Console.WriteLine("Exception: " + ExpandInnerException(ex));
                 // Any failure during cleanup, conversion or saving ends with code 4.
                 Environment.Exit(4);
